@@ -114,10 +114,6 @@ namespace USBPrint
                 return;
             }
 
-            // The bytes come from the system default code page but are read back as GB2312, so the
-            // text survives only when those two agree.
-            byte[] buffer = Encoding.Default.GetBytes(model);
-            model = encode.GetString(buffer);
             // The line feed is added before unescaping, so every non-blank print ends with one.
             model = model + Convert.ToChar(10);
 
@@ -127,6 +123,7 @@ namespace USBPrint
 
         public UsbPrint()
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             encode = Encoding.GetEncoding("GB2312");
         }
     }
