@@ -106,19 +106,27 @@ namespace USBPrint
         /// <summary>
         /// 打印
         /// </summary>
-        public void Print(string model)
+        public bool Print(string model)
         {
             // Blank or whitespace-only text sends nothing, not even a line feed.
             if(string.IsNullOrWhiteSpace(model))
             {
-                return;
+                return false;
             }
 
             // The line feed is added before unescaping, so every non-blank print ends with one.
             model = model + Convert.ToChar(10);
 
             //因用extern C 所以对于\n字符要使用转意\\n
-            sendDataToUsb(encode.GetBytes(Regex.Unescape(model)));
+            try
+            {
+                model = Regex.Unescape(model);
+            }
+            catch (ArgumentException)
+            {
+            }
+
+            return sendDataToUsb(encode.GetBytes(model));
         }
 
         public UsbPrint()

@@ -20,6 +20,7 @@ public class UsbPrintTests
     public void PrintsGB2312()
     {
         usb.Print(" ");
+        usb.Print(@"\p");
         usb.Print(@"中\t");
         Assert.Equal(new byte[] { 0xd6, 0xd0, 9, 10 }, File.ReadAllBytes(printer));
     }
