@@ -94,7 +94,7 @@ namespace USBPrint
                     if (target != null)
                     {
                         target.Close();
-                        target?.Dispose();
+                        target.Dispose();
                     }
                 }
                 catch (Exception)
